@@ -74,6 +74,7 @@ public partial class RMScript : RandomMap
 
 		// temp members for calling functions that don't create triggers
 		int attackMoveTriggerID = -1;
+		int attackMoveLoopTriggerID = -1;
 		int triggerID_SpawnController = -1;
 
 		// spawning warriors should use the army ID if an override army ID is given, use it
@@ -123,15 +124,15 @@ public partial class RMScript : RandomMap
 		{
 			if (bForceArmy)
 			{
-				// This loop trigger's ID is discarded, so nothing in this method fires it. The
-				// 19-second re-move happens only if the loop is started by other means.
-				CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_LOOP", false, false, true);
+				// The loop is created inactive and only starts through the chained move below,
+				// which re-issues the move every 19 seconds.
+				attackMoveLoopTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_LOOP", false, false, true);
 				TriggerCondition_Timer(19.0f);
 				TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true");
 			}
 
 			attackMoveTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_MOVE", false, false);
-			TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true");
+			TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true", attackMoveLoopTriggerID);
 		}
 
 		// spawn

@@ -740,8 +740,8 @@ public partial class RMScript : RandomMap
 					SetTriggerLoop(true);
 					// Both conditions must hold each cycle: the drain of 100 of each resource
 					// every 10 seconds runs only after the attack has started and while the
-					// attacker has fewer than one CyprusGeneral unit.
-					TriggerCondition_PlayerUnitCount(nAttackerID, "CyprusGeneral", "<", 1);
+					// attacker still has at least one CyprusGeneral unit.
+					TriggerCondition_PlayerUnitCount(nAttackerID, "CyprusGeneral", ">=", 1);
 					TriggerCondition_QuestVarCheck("GENERALS_ATTACK_STARTED", ">", 0);
 				}
 			}

@@ -213,7 +213,7 @@ public class MapTests
 		List<Trigger> drains = RandomMap.Triggers.Where(t => t.Effects.Any(e => e.EndsWith(", Food, -100)"))).ToList();
 		Assert.Equal(new[] { "GrantResource(3, Food, -100)", "GrantResource(4, Food, -100)" }, drains.Select(t => t.Effects[0]));
 		Assert.All(drains, drain => Assert.True(drain.Loop));
-		Assert.All(drains, drain => Assert.Equal(new[] { "Timer(10)", "PlayerUnitCount(4, CyprusGeneral, <, 1)", "QuestVarCheck(GENERALS_ATTACK_STARTED, >, 0)" }, drain.Conditions));
+		Assert.All(drains, drain => Assert.Equal(new[] { "Timer(10)", "PlayerUnitCount(4, CyprusGeneral, >=, 1)", "QuestVarCheck(GENERALS_ATTACK_STARTED, >, 0)" }, drain.Conditions));
 
 		Run("IsLEGENDARY=true");
 		Assert.Empty(RandomMap.Armies);

@@ -146,7 +146,7 @@ public partial class RMScript : RandomMap
 		}
 		if (MaintainCount > 0)
 		{
-			TriggerCondition_PlayerUnitCount(playerID, strDeployUnit, "<=", MaintainCount);
+			TriggerCondition_PlayerUnitCount(playerID, strDeployUnit, "<", MaintainCount);
 		}
 		if (!string.IsNullOrEmpty(strReqQuestVar))
 		{
@@ -278,8 +278,7 @@ public partial class RMScript : RandomMap
 		}
 		if (MaintainCount > 0)
 		{
-			// This uses "<", so the camp stops at MaintainCount units. Core_MakeCampInArea uses
-			// "<=" and allows one unit more.
+			// This uses "<", so the camp stops at MaintainCount units, as Core_MakeCampInArea does.
 			TriggerCondition_PlayerUnitCount(playerID, strDeployUnit, "<", MaintainCount);
 		}
 		if (!string.IsNullOrEmpty(strReqQuestVar))

@@ -267,7 +267,7 @@ public class MapTests
 		Trigger move = Named("UtilsCA_CAMPA_1001_TRIGGER_MOVE");
 		Assert.True(spawn.Loop);
 		Assert.False(spawn.Active);
-		Assert.Equal(new[] { "Timer(15)", "ArmyDistanceToPoint(2, 1, 80,0,80, <, 10)", "PlayerUnitCount(2, Warrior, <=, 4)", "PlayerPopulation(2, <, 180)", "QuestVarCheck(ATTACK_COMPLETE, ==, 0)" }, spawn.Conditions);
+		Assert.Equal(new[] { "Timer(15)", "ArmyDistanceToPoint(2, 1, 80,0,80, <, 10)", "PlayerUnitCount(2, Warrior, <, 4)", "PlayerPopulation(2, <, 180)", "QuestVarCheck(ATTACK_COMPLETE, ==, 0)" }, spawn.Conditions);
 		Assert.Equal(new[] { "ArmyDeploy(2, 0, Warrior, 80,0,80, 1, true)", $"FireEvent({move.ID})" }, spawn.Effects);
 		Assert.Equal(new[] { $"ArmyMove(2, 0, 100,0,100, true, {Named("UtilsCA_CAMPA_1001_TRIGGER_LOOP").ID})" }, move.Effects);
 		Assert.Equal(new[] { "Timer(30)" }, Named("UtilsCA_CAMPA_1001_TRIGGER_START").Conditions);

@@ -152,10 +152,9 @@ public partial class RMScript : RandomMap
 		{
 			TriggerCondition_QuestVarCheck(strReqQuestVar, "==", 0);
 		}
-		// Natural spawns stop at 180 pop (m_MaxPopAllowed holds the same value), and all camps
-		// stop once ATTACK_COMPLETE is set. The deploy itself bypasses the pop check, so the cap
-		// is enforced only here.
-		TriggerCondition_PlayerPopulation(playerID, "<", 180);
+		// Natural spawns stop at m_MaxPopAllowed pop, and all camps stop once ATTACK_COMPLETE is
+		// set. The deploy itself bypasses the pop check, so the cap is enforced only here.
+		TriggerCondition_PlayerPopulation(playerID, "<", m_MaxPopAllowed);
 		TriggerCondition_QuestVarCheck("ATTACK_COMPLETE", "==", 0);
 		TriggerEffect_ArmyDeploy(playerID, actualSpawnedWarriorArmyID, strDeployUnit, warriorLocStr, 1, bypassPopCheck);
 
@@ -285,7 +284,7 @@ public partial class RMScript : RandomMap
 		{
 			TriggerCondition_QuestVarCheck(strReqQuestVar, "==", 0);
 		}
-		TriggerCondition_PlayerPopulation(playerID, "<", 180);
+		TriggerCondition_PlayerPopulation(playerID, "<", m_MaxPopAllowed);
 		TriggerCondition_QuestVarCheck("ATTACK_COMPLETE", "==", 0);
 		TriggerEffect_ArmyDeploy(playerID, actualSpawnedWarriorArmyID, strDeployUnit, warriorLocStr, 1, bypassPopCheck);
 

@@ -189,8 +189,8 @@ public partial class RMScript : RandomMap
 		string warriorLocStr = null;
 
 		// temp members for calling functions that don't create triggers
+		int attackMoveLoopTriggerID = -1;
 		int attackMoveTriggerID = -1;
-		int attackMoveRepeaterTriggerID = -1;
 		int triggerID_SpawnController = -1;
 		int actualFactoryArmyID = -1;
 
@@ -251,15 +251,15 @@ public partial class RMScript : RandomMap
 			{
 				// The loop is created inactive and only starts through the chained move below,
 				// which re-issues the move every nLoopDelay seconds.
-				attackMoveTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_LOOP", false, false, true);
+				attackMoveLoopTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_LOOP", false, false, true);
 				TriggerCondition_Timer(nLoopDelay);
 				TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true");
 			}
 
-			attackMoveRepeaterTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_MOVE", false, false);
-			// attackMoveTriggerID is passed as the follow-up event. It stays -1 when bForceArmy is
+			attackMoveTriggerID = CreateTrigger(CampName + this.m_CurrentCampIndex + "_TRIGGER_MOVE", false, false);
+			// attackMoveLoopTriggerID is passed as the follow-up event. It stays -1 when bForceArmy is
 			// false, so then no loop trigger exists to chain into.
-			TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true", attackMoveTriggerID);
+			TriggerEffect_ArmyMove(playerID, actualSpawnedWarriorArmyID, strTargetLoc, "true", attackMoveLoopTriggerID);
 		}
 
 		// spawn
@@ -288,9 +288,9 @@ public partial class RMScript : RandomMap
 		TriggerCondition_QuestVarCheck("ATTACK_COMPLETE", "==", 0);
 		TriggerEffect_ArmyDeploy(playerID, actualSpawnedWarriorArmyID, strDeployUnit, warriorLocStr, 1, bypassPopCheck);
 
-		if (attackMoveRepeaterTriggerID > -1)
+		if (attackMoveTriggerID > -1)
 		{
-			TriggerEffect_FireEvent(attackMoveRepeaterTriggerID);
+			TriggerEffect_FireEvent(attackMoveTriggerID);
 		}
 
 		// start

@@ -450,9 +450,6 @@ public partial class RMScript : RandomMap
 			// The comparison ignores case, so any casing of the region name selects the Minoan
 			// morning set.
 			string morning = (String.Compare(region, "Minoan Crete", true) == 0) ? "MinoanMorning" : "Morning";
-			string noon = "Noon";
-			string afternoon = "Afternoon";
-			string evening = "Evening";
 			string LightSet = "INVALID";
 
 			// Picks one of four sets with equal odds; the INVALID default remains only if RandInt
@@ -465,13 +462,13 @@ public partial class RMScript : RandomMap
 					LightSet = morning;
 					break;
 				case 2:
-					LightSet = noon;
+					LightSet = "Noon";
 					break;
 				case 3:
-					LightSet = afternoon;
+					LightSet = "Afternoon";
 					break;
 				case 4:
-					LightSet = evening;
+					LightSet = "Evening";
 					break;
 			}
 
@@ -662,15 +659,10 @@ public partial class RMScript : RandomMap
 					timer4 = 15 * 60.0f;
 				}
 
-				TechLevelSet tls1 = new TechLevelSet(1);
-				TechLevelSet tls2 = new TechLevelSet(2);
-				TechLevelSet tls3 = new TechLevelSet(3);
-				TechLevelSet tls4 = new TechLevelSet(4);
-
-				UtilsCH_UpgradeTech(i, tls1, timer1, true);
-				UtilsCH_UpgradeTech(i, tls2, timer2, true);
-				UtilsCH_UpgradeTech(i, tls3, timer3, true);
-				UtilsCH_UpgradeTech(i, tls4, timer4, true);
+				UtilsCH_UpgradeTech(i, new TechLevelSet(1), timer1, true);
+				UtilsCH_UpgradeTech(i, new TechLevelSet(2), timer2, true);
+				UtilsCH_UpgradeTech(i, new TechLevelSet(3), timer3, true);
+				UtilsCH_UpgradeTech(i, new TechLevelSet(4), timer4, true);
 			}
 		}
 	}

@@ -398,7 +398,7 @@ public partial class RMScript : RandomMap
 			// 2100 seconds (35 minutes).
 			if (generalsPlayerID > 0)
 			{
-				// seconds, loaded as double
+				// seconds, loaded as float
 				float nDelay = RandomMap.VariableGet("GeneralsTime", 2100.0f);
 				
 				GeneralsAttack(objSet, nDelay, bEconNerf, generalsPlayerID, 1);

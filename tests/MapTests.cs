@@ -36,7 +36,6 @@ public class MapTests
 	private static List<string> Effects => RandomMap.Triggers.SelectMany(t => t.Effects).ToList();
 	private static List<Trigger> TriggersStartingWith(string name) => RandomMap.Triggers.Where(t => t.Name.StartsWith(name)).ToList();
 
-	// J1
 	[Fact]
 	public void MapSetUpLoadsTheScenarioAndEndsDone()
 	{
@@ -58,7 +57,7 @@ public class MapTests
 		Assert.Empty(RandomMap.Triggers);
 	}
 
-	// J2: levels 20..40, five levels a tier
+	// levels 20..40, five levels a tier
 	[Theory]
 	[InlineData("PlayerLevel=33", 2, "225", "0.27", "0.27")]
 	[InlineData("PlayerLevel=3", 0, "150", "0.18", "0.15")]
@@ -75,7 +74,6 @@ public class MapTests
 		}
 	}
 
-	// J3
 	[Fact]
 	public void TamassosGetsTheTwoMineCaptureObjectives()
 	{
@@ -90,7 +88,6 @@ public class MapTests
 		Assert.Null(Named("Quest_Stone_Mine_COMPLETE"));
 	}
 
-	// J4
 	[Fact]
 	public void LightingComesFromTheVariableOutsideRepeat()
 	{
@@ -116,7 +113,6 @@ public class MapTests
 		Assert.Equal(sets.Select(set => $"SetLightingSet({set})").OrderBy(set => set), picked.OrderBy(set => set));
 	}
 
-	// J5
 	[Theory]
 	[InlineData("", "-0.3", "40 50 60 70")]
 	[InlineData("IsREPEAT=true", "-0.2", "30 40 50 80 120 160")]
@@ -150,7 +146,6 @@ public class MapTests
 		Assert.Equal($"FireEvent({off.ID})", on.Effects.Last());
 	}
 
-	// J6
 	[Theory]
 	[InlineData("", 350)]
 	[InlineData("IsREPEAT=true", 500)]
@@ -166,7 +161,6 @@ public class MapTests
 		Assert.Equal(new[] { $"GrantResource(4, Gold, {goldBonus})", "GrantResource(4, Stone, -1000)" }, stone.Effects);
 	}
 
-	// J7
 	[Theory]
 	[InlineData("IsREPEAT=true", "480 900 1200 1800", false)]
 	[InlineData("IsREPEAT=true IsLEGENDARY=true", "240 450 600 900", true)]
@@ -195,7 +189,6 @@ public class MapTests
 		}, TriggersStartingWith("UtilsCH_UPGRADE_").Select(t => string.Join(" ", t.Effects)));
 	}
 
-	// J8
 	[Fact]
 	public void GeneralsAttackMovesTheThreeGeneralsAfterTheirTime()
 	{
@@ -220,7 +213,6 @@ public class MapTests
 		Assert.Empty(TriggersStartingWith("GENERALS_ATTACK"));
 	}
 
-	// J9
 	[Fact]
 	public void NuggetDefendersFlagIsSetAtStartOutsideLegendary()
 	{
@@ -233,7 +225,6 @@ public class MapTests
 		Assert.Null(Named("CYPRUS_NUGGET_CHECKER"));
 	}
 
-	// J10
 	[Fact]
 	public void GuardianHealthIsTheRaiderChiefsInLegendaryElseTheFourGuardians()
 	{
@@ -248,7 +239,7 @@ public class MapTests
 		}, Effects.Where(e => e.StartsWith("SetProtounitHitpoints(0, Nugget_Npc_")));
 	}
 
-	// J11: private helpers of the partial class, reached by reflection
+	// private helpers of the partial class, reached by reflection
 	private static int MakeCamp(RMScript script, string method, params object[] args)
 	{
 		return (int)typeof(RMScript).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(script, args);
